@@ -1,0 +1,10 @@
+namespace BarModel
+{
+	/// <summary>
+	/// Horizontal alignment of a label.
+	/// </summary>
+	public enum BMLabelAlignment{
+		Left,
+		Right
+	}
+}

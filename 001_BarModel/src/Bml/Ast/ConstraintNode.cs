@@ -1,0 +1,10 @@
+namespace BarModel.Bml.Ast
+{
+    public abstract class ConstraintNode : StatementNode
+    {
+        public ConstraintNode(Token token)
+            : base(token)
+        {
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Windows.Data;
+
+namespace BarModelMaker.ValueConverters
+{
+    public class DoubleAdditionConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            double num1 = (double)value;
+            // The parameter must be a numeric string. ConvertBack subtracts it, so 10 with "5"
+            // gives 15 and goes back to 10.
+            double num2 = Double.Parse((string)parameter);
+
+            return num1 + num2;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            double num1 = (double)value;
+            double num2 = Double.Parse((string)parameter);
+
+            return num1 - num2;
+        }
+    }
+}
