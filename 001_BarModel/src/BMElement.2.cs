@@ -99,9 +99,9 @@ namespace BarModel
 					return size;
 				}
 
-				// The copy is not stored, so later lookups of the symbol still return the unscaled
-				// original.
-				return new BMUnknownBoxSize(symbol) { Size = size.Size * ratio };
+				// The copy takes the ratio as its coefficient and is not stored, so later lookups of
+				// the symbol still return the unscaled original.
+				return new BMUnknownBoxSize(symbol) { Size = size.Size * ratio, Coefficient = ratio };
 			}
 
 			BMUnknownBoxSize newSize = new BMUnknownBoxSize(symbol);

@@ -25,10 +25,9 @@ namespace BarModel
 
 		public override string ToString ()
 		{
-			// Position comes from the bar node and, unlike the Bml exceptions, is shown
-			// zero-based.
+			// Position comes from the bar node; stored zero-based, it is shown one-based.
 			return String.Format ("Cannot shift a box to the same bar at line {0} column {1}",
-			                      BarNode.Token.Line, BarNode.Token.Column);
+			                      BarNode.Token.Line + 1, BarNode.Token.Column + 1);
 		}
 
 	}

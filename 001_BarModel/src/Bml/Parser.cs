@@ -1198,9 +1198,8 @@ namespace BarModel.Bml
                         default: break;
                     }
 
-                    // Both position arguments are the token's line; the column is not passed.
                     throw new UnknownTokenException(
-                        valueToken.Line, valueToken.Line, valueToken.Text);
+                        valueToken.Line, valueToken.Column, valueToken.Text);
                 }
             }
 

@@ -11,6 +11,11 @@ namespace BarModel.GraphicModel
 		public virtual double Width { get; set; }
 		public virtual double Height { get; set; }
 
+		public double Left { get { return X; } }
+		public double Top { get { return Y; } }
+		public double Right { get { return X + Width; } }
+		public double Bottom { get { return Y + Height; } }
+
 		public abstract object Accept(BMGIVisitor visitor, object data);
 	}
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BarModel.Model;
 
 namespace BarModel.GraphicModel
 {

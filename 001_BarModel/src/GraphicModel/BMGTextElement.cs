@@ -1,5 +1,4 @@
 using System;
-using BarModel.Model;
 
 namespace BarModel.GraphicModel
 {
