@@ -11,6 +11,7 @@ using CoreMVVM.ViewModels;
 using CoreMVVM.Services;
 using CoreMVVM.Commands;
 using CoreMVVM.Events;
+using BarModelMaker.Services;
 using BarModelMaker.Services.Interfaces;
 using BarModel;
 using BarModel.GraphicModel;
@@ -481,11 +482,10 @@ namespace BarModelMaker.ViewModels
         private void MainWindowViewModel_CloseRequest(object sender, CloseRequestEventArgs e)
         {
             MessageBoxResult? result = this.SaveChanges();
-            // With nothing to save the window is not closed here, so closing depends on how
-            // CloseRequest is raised.
             if (!result.HasValue)
             {
                 // There is no file to save
+                m_window.Close();
             }
             else
             {
@@ -615,6 +615,26 @@ namespace BarModelMaker.ViewModels
         }
 
         #endregion
+
+        /// <summary>
+        /// Fills the registry that GetService reads with every service the view models ask for.
+        /// </summary>
+        private void RegisterKnownServiceTypes()
+        {
+            RegisterService<IAddBarService>(new AddBarService());
+            RegisterService<IAddBoxService>(new AddBoxService());
+            RegisterService<IAddBoxLabelService>(new AddBoxLabelService());
+            RegisterService<IAddSideLabelService>(new AddSideLabelService());
+            RegisterService<ICutBoxService>(new CutBoxService());
+            RegisterService<IShiftBoxService>(new ShiftBoxService());
+            RegisterService<IUpdateBoxService>(new UpdateBoxService());
+            RegisterService<IRatioConstraintService>(new RatioConstraintService());
+            RegisterService<IAdditiveConstraintService>(new AdditiveConstraintService());
+            RegisterService<IEditOptionsService>(new EditOptionsService());
+            RegisterService<IMessageBoxService>(new MessageBoxService());
+            RegisterService<IOpenFileService>(new OpenFileService());
+            RegisterService<ISaveFileService>(new SaveFileService());
+        }
 
         private void UpdateTitle()
         {

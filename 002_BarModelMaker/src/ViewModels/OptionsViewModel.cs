@@ -399,7 +399,7 @@ namespace BarModelMaker.ViewModels
 			set
 			{
 				this.m_animationInterval = value;
-				this.OnPropertyChanged("AnimationInteval");
+				this.OnPropertyChanged("AnimationInterval");
 			}
 		}
 
