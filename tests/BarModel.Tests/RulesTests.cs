@@ -24,7 +24,8 @@ namespace BarModel.Tests
             for (int i = 0; i < 12; i++) { texts[i] = lexer.NextToken().Text; lexer.Consume(); }
             Assert.Equal(new[] { "3x", "#ff0000", "Ali", "intox" }, new[] { texts[4], texts[7], texts[10], texts[11] });
             Assert.Equal((TokenType.EOL, 4), (lexer.NextToken().Type, lexer.NextToken().Line));
-            Assert.Equal(TokenType.FillColor, Tokenized("fill")[0]);
+            lexer.Tokenize("fill", 0);
+            Assert.Equal(TokenType.FillColor, lexer.LookAhead(0));
         }
 
         [Fact]
@@ -32,13 +33,6 @@ namespace BarModel.Tests
         {
             var e = Assert.Throws<UnknownTokenException>(() => new Lexer().Tokenize("add bar @", 2));
             Assert.Equal((2, 8, "@"), (e.Line, e.Column, e.Text));
-        }
-
-        static TokenType[] Tokenized(string line)
-        {
-            var lexer = new Lexer();
-            lexer.Tokenize(line, 0);
-            return new[] { lexer.LookAhead(0) };
         }
     }
 
