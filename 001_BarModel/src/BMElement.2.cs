@@ -112,7 +112,8 @@ namespace BarModel
 			// Non-temporary sizes start at 0; a caller or the solver must set them later.
 			newSize.Size = tempSize ? (double)m_random.Next((int)minSize, (int)maxSize) : 0;
 			m_unknownSizes[symbol] = newSize;
-			return newSize;
+			// A first use such as 3x registers x and returns its scaled copy too.
+			return Math.Abs(ratio - 1) < 0.000001 ? newSize : newSize.Scale(ratio);
 		}
 
 		/// <summary>

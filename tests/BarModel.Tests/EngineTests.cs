@@ -78,15 +78,18 @@ namespace BarModel.Tests
             Assert.Equal(new[] { 45.0 }, Sizes(engine.Model.Bars[1]));
         }
 
-        [Fact]
-        public void UnitSizeSolvesToThatMultipleOfItsSymbol()
+        [Theory]
+        [InlineData("x", "3x")]
+        [InlineData("3x", "x")]
+        public void UnitSizeSolvesToThatMultipleOfItsSymbol(string first, string second)
         {
-            var engine = Run("add bar", "add box size=x to bar[1]", "add bar", "add box size=3x to bar[2]");
+            var engine = Run("add bar", "add box size=" + first + " to bar[1]", "add bar", "add box size=" + second + " to bar[2]");
+            double ratio = first == "x" ? 3 : 1 / 3.0;
 
             Assert.Empty(engine.Errors);
             double x = engine.Model.Bars[0].AtomicBoxes[0].Size;
             Assert.True(x > 0);
-            Assert.Equal(3 * x, engine.Model.Bars[1].AtomicBoxes[0].Size, 6);
+            Assert.Equal(ratio * x, engine.Model.Bars[1].AtomicBoxes[0].Size, 6);
         }
 
         [Fact]
