@@ -10,7 +10,7 @@ using System.Windows.Media;
 namespace ICSharpCode.AvalonEdit
 {
     /// <summary>
-    /// A caret place; line and column count from 1.
+    /// A caret place; line and column count from 1. The visual column is not kept.
     /// </summary>
     public struct TextViewPosition
     {
@@ -18,7 +18,6 @@ namespace ICSharpCode.AvalonEdit
         {
             Line = line;
             Column = column;
-            VisualColumn = visualColumn;
         }
 
         public TextViewPosition(int line, int column)
@@ -28,7 +27,6 @@ namespace ICSharpCode.AvalonEdit
 
         public int Line { get; set; }
         public int Column { get; set; }
-        public int VisualColumn { get; set; }
     }
 
     public class TextEditor : ContentControl
