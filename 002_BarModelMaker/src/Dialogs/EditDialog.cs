@@ -1,6 +1,5 @@
 using System.Windows;
 using CoreMVVM.ViewModels;
-using BarModelMaker.ViewModels;
 
 namespace BarModelMaker.Dialogs
 {
@@ -23,55 +22,5 @@ namespace BarModelMaker.Dialogs
             DataContext = viewModel;
             viewModel.CloseRequest += (sender, e) => DialogResult = e.Result;
         }
-    }
-
-    public partial class AddBarDialog : EditDialog
-    {
-        public AddBarDialog(AddBarViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class AddBoxDialog : EditDialog
-    {
-        public AddBoxDialog(AddBoxViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class AddBoxLabelDialog : EditDialog
-    {
-        public AddBoxLabelDialog(AddBoxLabelViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class AddSideLabelDialog : EditDialog
-    {
-        public AddSideLabelDialog(AddSideLabelViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class CutBoxDialog : EditDialog
-    {
-        public CutBoxDialog(CutBoxViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class ShiftBoxDialog : EditDialog
-    {
-        public ShiftBoxDialog(ShiftBoxViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class UpdateBoxDialog : EditDialog
-    {
-        public UpdateBoxDialog(UpdateBoxViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class RatioConstraintDialog : EditDialog
-    {
-        public RatioConstraintDialog(RatioConstraintViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class AdditiveConstraintDialog : EditDialog
-    {
-        public AdditiveConstraintDialog(AdditiveConstraintViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
-    }
-
-    public partial class OptionsDialog : EditDialog
-    {
-        public OptionsDialog(OptionsViewModel viewModel) { InitializeComponent(); Attach(viewModel); }
     }
 }
