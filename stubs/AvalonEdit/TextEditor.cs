@@ -25,8 +25,8 @@ namespace ICSharpCode.AvalonEdit
         {
         }
 
-        public int Line { get; set; }
-        public int Column { get; set; }
+        public int Line { get; }
+        public int Column { get; }
     }
 
     public class TextEditor : ContentControl
@@ -51,7 +51,6 @@ namespace ICSharpCode.AvalonEdit
         public int CaretOffset
         {
             get { return TextArea.CaretIndex; }
-            set { TextArea.CaretIndex = value; }
         }
 
         public int LineCount

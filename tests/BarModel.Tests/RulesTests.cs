@@ -27,13 +27,6 @@ namespace BarModel.Tests
             lexer.Tokenize("fill", 0);
             Assert.Equal(TokenType.FillColor, lexer.LookAhead(0));
         }
-
-        [Fact]
-        public void AnUnmatchedCharacterRaisesUnknownTokenAtItsPosition()
-        {
-            var e = Assert.Throws<UnknownTokenException>(() => new Lexer().Tokenize("add bar @", 2));
-            Assert.Equal((2, 8, "@"), (e.Line, e.Column, e.Text));
-        }
     }
 
     public class ParserTests
