@@ -2,6 +2,7 @@
 // editor on WPF's own TextBox, with only the members Bar Model Maker calls. No colouring is drawn.
 using System;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -36,6 +37,22 @@ namespace ICSharpCode.AvalonEdit
             TextArea = new TextArea();
             TextArea.TextChanged += (sender, e) => TextChanged?.Invoke(this, EventArgs.Empty);
             Content = TextArea;
+            // Tab goes straight into the text box.
+            IsTabStop = false;
+        }
+
+        /// <summary>
+        /// Keyboard focus given to the editor itself (Focus(), the FocusManager) goes on to its
+        /// text box, where the keys typed next belong.
+        /// </summary>
+        protected override void OnGotKeyboardFocus(KeyboardFocusChangedEventArgs e)
+        {
+            base.OnGotKeyboardFocus(e);
+            if (e.NewFocus == this)
+            {
+                e.Handled = true;
+                Keyboard.Focus(TextArea);
+            }
         }
 
         public event EventHandler TextChanged;
