@@ -304,9 +304,13 @@ namespace BarModelMaker.ViewModels
                 if (result == MessageBoxResult.Yes)
                 {
                     // When Yes is chosen on an untitled document, SaveFile shows a dialog.
-                    // Cancelling that dialog still returns Yes here, so the caller carries on and
-                    // the changes are dropped.
+                    // Cancelling that dialog (or a failed write) leaves the document dirty, which
+                    // counts as Cancel, so the caller keeps the changes.
                     SaveFile();
+                    if (this.IsDirty)
+                    {
+                        result = MessageBoxResult.Cancel;
+                    }
                 }
             }
 
@@ -494,9 +498,7 @@ namespace BarModelMaker.ViewModels
                     case MessageBoxResult.Cancel:
                         break;
                     case MessageBoxResult.Yes:
-                        // Yes calls _Save directly. On an untitled document this writes to the
-                        // UNTITLED path, and it is outside any try block.
-                        _Save();
+                        // SaveChanges has already saved the document.
                         m_window.Close();
                         break;
                     case MessageBoxResult.No:
