@@ -97,7 +97,7 @@ namespace BarModel.Tests
         {
             var engine = new BMExecutionEngine();
 
-            bool ok = engine.Initialize("add bar\nadd box size=5\nadd bar @\ncut box[1, 1] into 2::3");
+            bool ok = engine.Initialize("add bar\nadd box size=5\n\nadd bar @\ncut box[1, 1] into 2::3");
 
             Assert.False(ok);
             Assert.Null(engine.ModelNode);
@@ -105,8 +105,8 @@ namespace BarModel.Tests
             var messages = engine.Errors.Select(e => e.ToString()).ToArray();
             Assert.Equal(3, messages.Length);
             Assert.Equal("Missing to bar at line 2 column 15", messages[0]);
-            Assert.Equal("Unknown token '@' at line 3 position 9", messages[1]);
-            Assert.Equal("Invalid ratio at line 4 column 22", messages[2]);
+            Assert.Equal("Unknown token '@' at line 4 position 9", messages[1]);
+            Assert.Equal("Invalid ratio at line 5 column 22", messages[2]);
         }
 
         [Fact]

@@ -56,10 +56,9 @@ namespace BarModel.Bml
             m_errors.Clear();
             m_modelNode = new ModelNode();
             // Only '\n' splits lines; a trailing '\r' from CRLF text is removed by the Trim below.
-            // The index i is the position after empty entries are removed, so with "a\n\nb" line
-            // "b" is reported as index 1.
-            string[] lines = code.Split(new char[] { '\n' },
-                                        StringSplitOptions.RemoveEmptyEntries);
+            // Empty lines are kept, so the index i is the line in the editor: with "a\n\nb" line
+            // "b" is reported as index 2.
+            string[] lines = code.Split('\n');
 
             // parse statements in each line
             //
