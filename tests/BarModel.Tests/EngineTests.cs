@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using BarModel;
 using BarModel.Bml;
 using BarModel.GraphicModel;
@@ -143,6 +146,53 @@ namespace BarModel.Tests
             engine.StepBack();
             Assert.False(engine.CanStepBack());
             Assert.Empty(engine.Model.Bars[0].AtomicBoxes);
+        }
+
+        /// <summary>
+        /// Runs what is posted to it when the test takes it, on the test's own thread.
+        /// </summary>
+        class QueueContext : SynchronizationContext
+        {
+            public readonly BlockingCollection<Action> Posted = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Posted.Add(() => d(state));
+            }
+        }
+
+        [Fact]
+        public void PlayingBuildsEachStatementInTurnUntilPaused()
+        {
+            var previous = SynchronizationContext.Current;
+            var context = new QueueContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
+            {
+                var engine = new BMExecutionEngine();
+                engine.Initialize(string.Join("\n", Script1));
+                var built = new List<int>();
+                engine.ModelChanged += (sender, e) => built.Add(engine.CurrentLine);
+
+                engine.StartAnimation(0.01);
+                while (engine.IsPlaying && context.Posted.TryTake(out var step, 5000))
+                    step();
+                Assert.Equal(Enumerable.Range(0, Script1.Length), built);
+                Assert.False(engine.IsPlaying);
+                Assert.Equal(new[] { 50.0 }, Sizes(engine.Model.Bars[1]));
+
+                built.Clear();
+                engine.StartAnimation(0.01);
+                context.Posted.Take()();
+                engine.PauseAnimation();
+                Assert.True(context.Posted.TryTake(out var next, 5000));
+                next();
+                Assert.Equal(new[] { 0 }, built);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+            }
         }
 
         [Fact]
