@@ -215,9 +215,9 @@ namespace BarModel.Tests
         [Fact]
         public void SteppedSvgHasOneStepGroupPerStatement()
         {
-            // As MainWindowViewModel._SaveAsSvg writes it.
+            // As MainWindowViewModel._SaveAsSvg writes it, from the editor's CRLF text with a blank line.
             var engine = new BMExecutionEngine();
-            Assert.True(engine.Initialize(string.Join("\n", Script1)));
+            Assert.True(engine.Initialize(string.Join("\r\n", Script1.Take(4).Append("").Concat(Script1.Skip(4)))));
             var parameters = new BMGLayoutParameters();
             var writer = new BMGSvgWriter(parameters);
             var svg = new System.Text.StringBuilder(BMGSvgWriter.StartSvg(parameters, true));
@@ -239,6 +239,7 @@ namespace BarModel.Tests
             Assert.Equal(Script1.Length, index);
             Assert.Equal(Script1.Length, Regex.Matches(text, "<g id='step_").Count);
             Assert.Equal(Script1.Length, Regex.Matches(text, "<text id='code_").Count);
+            Assert.Matches("<text id='code_7'[^>]*>" + Regex.Escape(Script1[7].Replace("\"", "&quot;")) + "\\s*</text>", text);
             Assert.Contains("var TotalSteps = 8;", text);
             Assert.Empty(engine.Errors);
         }

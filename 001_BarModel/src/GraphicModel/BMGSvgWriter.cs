@@ -100,8 +100,8 @@ namespace BarModel.GraphicModel
     /// <summary>
     /// Code lines are placed below the buttons and the model. For example, a model height of 100
     /// and a margin of 10 give a first baseline at 40+100+10=150, and each later line sits 14
-    /// further down. Ids count only non-empty lines, so code_N lines up with step N only if empty
-    /// lines carry no step.
+    /// further down. Ids count only lines that are not blank once trimmed (CRLF text leaves "\r"
+    /// on a blank line), as the parser does, so code_N is the line of step N.
     /// </summary>
     public string WriteCode( string[] lines, double modelHeight, double margin )
     {
@@ -114,7 +114,7 @@ namespace BarModel.GraphicModel
 
         foreach( var line in lines )
         {
-          if( !string.IsNullOrEmpty( line ) )
+          if( !string.IsNullOrWhiteSpace( line ) )
           {
             writer.WriteLine( string.Format( "<text id='code_{0}'  x='{1:0.##}' y='{2:0.##}' text-anchor='start' class='{3}' visibility='{4}' >{5}</text>", id++, x, y, "Code", visible ? "visible" : "hidden", EscapeXml( line ) ) );
             y += 14;

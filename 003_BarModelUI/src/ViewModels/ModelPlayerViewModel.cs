@@ -66,10 +66,15 @@ namespace BarModelUI.ViewModels
 
       // Rewrite up until the current line of BML
       StringBuilder bml = new StringBuilder();
-      // Shows lines from the start through the current one, bounded by the line count so it never
-      // reads past the end.
-      for(int i = 0; i <= m_executionEngine.CurrentLine && i < m_executionEngine.Lines.Length; ++i) {
+      // Shows lines from the start through the current statement's line. Blank lines are shown but
+      // not counted as statements, as BMGSvgWriter.WriteCode counts them; the line count bounds it
+      // so it never reads past the end.
+      int statement = -1;
+      for(int i = 0; statement < m_executionEngine.CurrentLine && i < m_executionEngine.Lines.Length; ++i) {
         string strip_newline = m_executionEngine.Lines[i].Trim();
+        if(strip_newline.Length > 0) {
+          ++statement;
+        }
         bml.AppendLine(strip_newline);
       }
 
