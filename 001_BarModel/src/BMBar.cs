@@ -16,8 +16,8 @@ namespace BarModel
         public BMBar(BMModel model) : base(model)
         {
             this.m_model = model;
-            // The root starts as an unnamed unknown size of 1.0, so a new bar has a size before
-            // any box is added.
+            // The root starts as an unnamed unknown of ratio 1.0 and size 0, so the bar is as long as
+            // the boxes added to it.
             var unknown = model.GetUnknownSize("", 1.0, false);
             m_rootBox = new BMBox(this, this, unknown) { IsRoot = true };
         }

@@ -21,6 +21,8 @@ namespace BarModel
         /// </summary>
         private int m_currentLine = INITIAL_STEP;
         private bool m_playing;
+        // Counts the animations started, so the steps posted by an earlier one stop.
+        private int m_animation;
 
         public event ModelChangedEventHandler ModelChanged;
 
@@ -33,6 +35,8 @@ namespace BarModel
 
             if(!string.IsNullOrEmpty(source))
             {
+                // A new script is stepped from its first statement.
+                m_currentLine = INITIAL_STEP;
                 bool result = m_modelBuilder.Parse(source);
 
                 // at this point, we have the model node
@@ -79,8 +83,9 @@ namespace BarModel
         /// </summary>
         public void Run()
         {
-            // Builds on top of the current model without clearing it, and counts m_currentLine up
-            // from wherever it stands.
+            // Starts from an empty model, so a Run after stepping or running builds each statement
+            // once and leaves m_currentLine on the last one.
+            Reset();
             foreach (StatementNode s in m_modelBuilder.Statements)
             {
                 if (s == null)
@@ -184,7 +189,8 @@ namespace BarModel
                 Action step = null;
                 // The first step runs after half the interval; later steps wait a full interval.
                 TimeSpan duration = TimeSpan.FromSeconds(interval / 2);
-                step = () => PlayOneStep(interval);
+                int animation = ++m_animation;
+                step = () => PlayOneStep(interval, animation);
                 Post(duration, step);
             }
         }
@@ -201,11 +207,11 @@ namespace BarModel
             Step();
         }
       
-        private void PlayOneStep(double interval)
+        private void PlayOneStep(double interval, int animation)
         {
             // A paused animation ends here; any timer already posted just returns, and a new
-            // StartAnimation starts again from the beginning.
-            if (!m_playing)
+            // StartAnimation starts again from the beginning, so a step of an earlier one returns too.
+            if (!m_playing || animation != m_animation)
                 return;
 
             Step();
@@ -220,7 +226,7 @@ namespace BarModel
                 Action step = null;
 
                 TimeSpan duration = TimeSpan.FromSeconds(d);
-                step = () => PlayOneStep(interval);
+                step = () => PlayOneStep(interval, animation);
                 Post(duration, step);
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 using BarModel.Bml.Ast;
@@ -623,9 +624,8 @@ namespace BarModel
 
             public override object VisitNumberNode(NumberNode node, object data)
             {
-                // Parsed with the current culture, so a decimal separator that culture does not
-                // use throws FormatException.
-                BMConstantBoxSize boxSize = new BMConstantBoxSize(double.Parse(node.Token.Text));
+                // BML numbers use a decimal point whatever the machine's culture.
+                BMConstantBoxSize boxSize = new BMConstantBoxSize(double.Parse(node.Token.Text, CultureInfo.InvariantCulture));
                 return boxSize;
             }
 

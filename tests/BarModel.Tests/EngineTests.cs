@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -59,7 +60,8 @@ namespace BarModel.Tests
                 "cut box[1, 4] into 1:3",
                 "cut box[2, 1] from left size=5",
                 "shift box[1, 1] to bar[2]",
-                "update box[1, 2] fill=#ff0000 stroke-style=dashed");
+                "update box[1, 2] fill=#ff0000 stroke-style=dashed",
+                "update box[1, 3] fill=#0f0");
 
             Assert.Empty(engine.Errors);
             var bar1 = engine.Model.Bars[0].AtomicBoxes;
@@ -69,6 +71,7 @@ namespace BarModel.Tests
             Assert.Equal("#FF0000", bar1[1].FillColor.ToString());
             Assert.Equal(BMStrokeStyle.Dashed, bar1[1].StrokeStyle);
             Assert.Equal(BMStrokeStyle.Solid, bar1[2].StrokeStyle);
+            Assert.Equal("#00FF00", bar1[2].FillColor.ToString());
         }
 
         [Fact]
@@ -146,6 +149,20 @@ namespace BarModel.Tests
             engine.StepBack();
             Assert.False(engine.CanStepBack());
             Assert.Empty(engine.Model.Bars[0].AtomicBoxes);
+
+            // Run after stepping, and again, builds the script once from the start.
+            engine.Run();
+            engine.Run();
+            Assert.Equal(2, engine.CurrentLine);
+            Assert.Equal(new[] { 4.0, 6.0 }, Sizes(Assert.Single(engine.Model.Bars)));
+            engine.StepBack();
+            Assert.Equal(new[] { 4.0 }, Sizes(engine.Model.Bars[0]));
+
+            // A new script starts at its first statement.
+            engine.Initialize("add bar\nadd bar");
+            engine.Step();
+            Assert.Equal(0, engine.CurrentLine);
+            Assert.Single(engine.Model.Bars);
         }
 
         /// <summary>
@@ -210,6 +227,41 @@ namespace BarModel.Tests
             Assert.Equal(50 / 20.0, widths[2] / widths[1], 2);
             foreach (var text in new[] { "Ali", "Ben", "total", "cost", "both" })
                 Assert.Contains(">" + text + "</text>", svg);
+        }
+
+        [Fact]
+        public void DecimalSizesAndSvgNumbersDoNotFollowACommaCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var engine = Run("add bar", "add box size=2.5 to bar[1]", "add box size=7 to bar[1]");
+                Assert.Equal(new[] { 2.5, 7.0 }, Sizes(engine.Model.Bars[0]));
+
+                var model = new BMGModel(engine.Model);
+                model.Layout(600, new BMGLayoutParameters(), Measure);
+                string svg = new BMGSvgWriter(new BMGLayoutParameters()).WriteSvg(model);
+                var widths = Regex.Matches(svg, "<rect [^>]*width='([0-9.]+)'").Select(m => double.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+                Assert.Equal(2, widths.Length);
+                Assert.Equal(2.8, widths[1] / widths[0], 2);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void SideLabelsOfOneBarStandSideBySide()
+        {
+            var engine = Run("add bar", "add box size=5 to bar[1]", "add label title=\"aa\" to bar[1]", "add label title=\"bb\" to bar[1]");
+            var model = new BMGModel(engine.Model);
+            model.Layout(600, new BMGLayoutParameters(), Measure);
+
+            var labels = model.SideLabelPanel.Labels;
+            Assert.Equal(2, labels.Count);
+            Assert.True(labels[1].X >= labels[0].X + labels[0].Width);
         }
 
         [Fact]

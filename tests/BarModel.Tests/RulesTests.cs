@@ -73,6 +73,10 @@ namespace BarModel.Tests
             Assert.Empty(engine.Errors);
             Assert.Equal(new[] { 6.0 }, Sizes(engine.Model.Bars[1]));
             Assert.Equal("t", Assert.Single(engine.Model.Bars[0].Labels).Text);
+
+            // The next script knows none of them.
+            Assert.False(engine.Initialize("add bar\nadd box size=1 to ali"));
+            Assert.IsType<UndefinedBarAliasException>(Assert.Single(engine.Errors));
         }
     }
 
@@ -111,6 +115,17 @@ namespace BarModel.Tests
 
             Assert.Equal(new[] { 12.0 }, Sizes(engine.Model.Bars[0]));
             Assert.Equal(new[] { 12.0, 5.0 }, Sizes(engine.Model.Bars[1]));
+        }
+
+        [Fact]
+        public void UnknownBoxesOfOneBarSolveToTheBarTheyEqual()
+        {
+            var engine = Run("add bar", "add box to bar[1]", "add box to bar[1]", "add box to bar[1]",
+                "add bar", "add box size=30 to bar[2]", "box[1] = box[2]");
+
+            Assert.Empty(engine.Errors);
+            Assert.Equal(30, Sizes(engine.Model.Bars[0]).Sum(), 6);
+            Assert.All(Sizes(engine.Model.Bars[0]), size => Assert.True(size > 0));
         }
 
         [Fact]

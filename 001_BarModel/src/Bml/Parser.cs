@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BarModel.Bml.Ast;
 
 namespace BarModel.Bml
@@ -18,8 +19,8 @@ namespace BarModel.Bml
         private ModelNode m_modelNode = new ModelNode();
         private List<Exception> m_errors = new List<Exception>();
         /// <summary>
-        /// Aliases are stored lower-cased, so lookups are case-insensitive; they live across Parse
-        /// calls because these dictionaries are never cleared.
+        /// Aliases are stored lower-cased, so lookups are case-insensitive; each Parse call starts
+        /// with none.
         /// </summary>
         private Dictionary<string, AddBarNode> m_barAliases = new Dictionary<string, AddBarNode>();
         /// <summary>
@@ -55,6 +56,8 @@ namespace BarModel.Bml
             // Errors from a previous call are discarded here, so read Errors before parsing again.
             m_errors.Clear();
             m_modelNode = new ModelNode();
+            m_barAliases.Clear();
+            m_boxAliases.Clear();
             // Only '\n' splits lines; a trailing '\r' from CRLF text is removed by the Trim below.
             // Empty lines are kept, so the index i is the line in the editor: with "a\n\nb" line
             // "b" is reported as index 2.
@@ -646,7 +649,7 @@ namespace BarModel.Bml
             BMStrokeStyle? stroke = null;
             // The first number is parsed as a double even when it is an Integer token, so it can
             // open a ratio list.
-            double value = double.Parse(token.Text);
+            double value = double.Parse(token.Text, CultureInfo.InvariantCulture);
             ratios.Add(value);
 
             // int and ratio list (e.g. 3 "4:3:2:1")
@@ -668,15 +671,14 @@ namespace BarModel.Bml
                             {
                                 case TokenType.Integer:
                                 case TokenType.Float:
-                                    value = double.Parse(token.Text);
+                                    value = double.Parse(token.Text, CultureInfo.InvariantCulture);
                                     ratios.Add(value);
                                     m_lexer.Consume();
                                     numberIsExpected = false;
                                     break;
                                 case TokenType.Colon:
-                                    // Two colons in a row are rejected; a trailing colon ("3:2:")
-                                    // leaves numberIsExpected true but is not checked when EOL
-                                    // ends the loop.
+                                    // Two colons in a row are rejected, and so is a trailing colon
+                                    // ("3:2:") once EOL ends the loop.
                                     if (numberIsExpected == true)
                                     {
                                         throw new InvalidRatioException(token);
@@ -689,6 +691,10 @@ namespace BarModel.Bml
                             }
                         }
 
+                        if (numberIsExpected)
+                        {
+                            throw new InvalidRatioException(token);
+                        }
                         break;
                     case TokenType.StrokeStyle:
                         stroke = StrokeStyleProperty();
@@ -953,7 +959,6 @@ namespace BarModel.Bml
                 throw new UnexpectedTokenException(detector.UnexpectedToken);
             }
 
-            // Text after the right expression is not checked, since nothing below looks for EOL.
             Token token = m_lexer.NextToken();
             if (token.Type != TokenType.Equal)
             {
@@ -969,6 +974,12 @@ namespace BarModel.Bml
             if (!detector.IsValidExpression(constraint.Right))
             {
                 throw new UnexpectedTokenException(detector.UnexpectedToken);
+            }
+
+            // Text after the right expression is rejected.
+            if (m_lexer.NextToken().Type != TokenType.EOL)
+            {
+                throw new UnexpectedTokenException(m_lexer.NextToken());
             }
 
             return constraint;
@@ -1043,7 +1054,7 @@ namespace BarModel.Bml
                         }
                         if (boxOrNumber == true || colonExpected == true)
                         {
-                            constraint.AddRatio(double.Parse(token.Text));
+                            constraint.AddRatio(double.Parse(token.Text, CultureInfo.InvariantCulture));
                             m_lexer.Consume();
 
                             boxOrNumber = false;
@@ -1149,16 +1160,22 @@ namespace BarModel.Bml
 
                         // Text of a Color token starts with a leading marker character, dropped
                         // here. Six hex digits parse to an int (e.g. "ff0000" gives 16711680);
-                        // three digits are accepted but produce rgb 0; other lengths fall to the
-                        // error below.
+                        // three digits stand for six with each doubled ("f00" is "ff0000"); other
+                        // lengths fall to the error below.
                         string rgbColor = colorToken.Text.Substring(1);
                         int rgb = 0;
+
+                        if (rgbColor.Length == 3)
+                        {
+                            rgbColor = new string(new[] { rgbColor[0], rgbColor[0], rgbColor[1], rgbColor[1],
+                                rgbColor[2], rgbColor[2] });
+                        }
 
                         if (rgbColor.Length == 6)
                         {
                             rgb = int.Parse(rgbColor, System.Globalization.NumberStyles.HexNumber);
                         }
-                        else if (rgbColor.Length != 3)
+                        else
                         {
                             break;
                         }
@@ -1225,7 +1242,7 @@ namespace BarModel.Bml
                         m_lexer.Consume();
                         NumberNode numberNode = new NumberNode(numberToken);
 
-                        double n = double.Parse(numberToken.Text);
+                        double n = double.Parse(numberToken.Text, CultureInfo.InvariantCulture);
                         // Every numeric box size is also reported to the model, including sizes
                         // given in cut-from statements.
                         m_modelNode.SetKnownBoxSize(n);
@@ -1372,7 +1389,7 @@ namespace BarModel.Bml
                     Token valueToken = m_lexer.NextToken();
                     m_lexer.Consume();
 
-                    double value = double.Parse(valueToken.Text);
+                    double value = double.Parse(valueToken.Text, CultureInfo.InvariantCulture);
                     return value;
                 }
             }

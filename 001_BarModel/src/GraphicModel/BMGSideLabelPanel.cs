@@ -63,8 +63,7 @@ namespace BarModel.GraphicModel
 
         /// <summary>
         /// Estimates bar tops from fixed box heights alone, which ignores label rows. The formula
-        /// adds barMargin only (i-1) times. If the label's first and last bar are the same, height
-        /// stays 0.
+        /// adds barMargin only (i-1) times. A label of one bar is one box height high.
         /// </summary>
         void EstimateLabelHeight (
             BMSideLabel label,
@@ -80,7 +79,8 @@ namespace BarModel.GraphicModel
                     if (i > 0) {
                         y += barMargin * (i - 1);
                     }
-                } else if (bar == label.Bars.Last ()) {
+                }
+                if (bar == label.Bars.Last ()) {
                     double top = boxHeight * i;
                     if (i > 0) {
                         top += barMargin * (i - 1);

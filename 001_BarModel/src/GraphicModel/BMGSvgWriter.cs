@@ -1,6 +1,7 @@
 namespace BarModel.GraphicModel
 {
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Linq;
 
@@ -24,7 +25,7 @@ namespace BarModel.GraphicModel
     /// </summary>
     public static string StartSvg( BMGLayoutParameters lp, bool dynamic )
     {
-      string styles = string.Format( m_styles, lp.BoxFillColor, lp.BoxStrokeColor, lp.BoxStrokeWidth, lp.TitleFontFamily, lp.TitleFontSize, lp.LabelFontFamily, lp.LabelFontSize, "Courier", 10 );
+      string styles = string.Format( CultureInfo.InvariantCulture, m_styles, lp.BoxFillColor, lp.BoxStrokeColor, lp.BoxStrokeWidth, lp.TitleFontFamily, lp.TitleFontSize, lp.LabelFontFamily, lp.LabelFontSize, "Courier", 10 );
 
       if( dynamic )
       {
@@ -63,7 +64,7 @@ namespace BarModel.GraphicModel
     /// </summary>
     public string  WriteSvg( BMGModel model )
     {
-      using( StringWriter writer = new StringWriter() )
+      using( StringWriter writer = new StringWriter( CultureInfo.InvariantCulture ) )
       {
         m_writer = writer;
         m_writer.WriteLine( StartSvg( m_layoutParameters, false ) );
@@ -83,7 +84,7 @@ namespace BarModel.GraphicModel
     /// </summary>
     public string WriteSvgGroup( BMGModel model, int groupId, bool visible  )
     {
-      using( StringWriter writer = new StringWriter() )
+      using( StringWriter writer = new StringWriter( CultureInfo.InvariantCulture ) )
       {        
         m_writer = writer; 
         m_writer.WriteLine( string.Format("<g id='step_{0}' visibility='{1}'>", groupId, visible ? "visible": "hidden") );
@@ -116,7 +117,7 @@ namespace BarModel.GraphicModel
         {
           if( !string.IsNullOrWhiteSpace( line ) )
           {
-            writer.WriteLine( string.Format( "<text id='code_{0}'  x='{1:0.##}' y='{2:0.##}' text-anchor='start' class='{3}' visibility='{4}' >{5}</text>", id++, x, y, "Code", visible ? "visible" : "hidden", EscapeXml( line ) ) );
+            writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text id='code_{0}'  x='{1:0.##}' y='{2:0.##}' text-anchor='start' class='{3}' visibility='{4}' >{5}</text>", id++, x, y, "Code", visible ? "visible" : "hidden", EscapeXml( line ) ) );
             y += 14;
             // Only the first line starts visible. The script reveals line i once the current step
             // is at least i.
@@ -184,11 +185,11 @@ namespace BarModel.GraphicModel
 
       if( IsDefaultBarTitle( title.FontFamily, title.FontSize ) )
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='end' class='{2}' >{3}</text>", x, y, "BarTitle", EscapeXml( title.Text ) ) );
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='end' class='{2}' >{3}</text>", x, y, "BarTitle", EscapeXml( title.Text ) ) );
       }
       else
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='end' font-family='{2}' font-size='{3}' >{4}</text>", x, y, EscapeXml( title.FontFamily ), title.FontSize, EscapeXml( title.Text ) ) );
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='end' font-family='{2}' font-size='{3}' >{4}</text>", x, y, EscapeXml( title.FontFamily ), title.FontSize, EscapeXml( title.Text ) ) );
       }
 
       // Returns the anchor x rather than null. The caller in VisitBarPanel ignores it.
@@ -208,11 +209,11 @@ namespace BarModel.GraphicModel
       {
         // The width is clamped to at least 1 so that zero-size or negative solved boxes still
         // render as a visible sliver.
-        m_writer.Write( string.Format( "<rect x='{0:0.##}' y='{1:0.##}' width='{2:0.##}' height='{3:0.##}' class='{4}' ", x, y, Math.Max( 1, box.Width ), box.Height, "DefaultBox" ) );
+        m_writer.Write( string.Format( CultureInfo.InvariantCulture, "<rect x='{0:0.##}' y='{1:0.##}' width='{2:0.##}' height='{3:0.##}' class='{4}' ", x, y, Math.Max( 1, box.Width ), box.Height, "DefaultBox" ) );
       }
       else
       {
-        m_writer.Write( string.Format( "<rect x='{0:0.##}' y='{1:0.##}' width='{2:0.##}' height='{3:0.##}' fill='{4}' stroke='{5}' ", x, y, Math.Max( 1, box.Width ), box.Height, box.Box.FillColor.ToString(), m_layoutParameters.BoxStrokeColor ) );       
+        m_writer.Write( string.Format( CultureInfo.InvariantCulture, "<rect x='{0:0.##}' y='{1:0.##}' width='{2:0.##}' height='{3:0.##}' fill='{4}' stroke='{5}' ", x, y, Math.Max( 1, box.Width ), box.Height, box.Box.FillColor.ToString(), m_layoutParameters.BoxStrokeColor ) );       
       }
 
       // The rect start tag is left open above so that the dash attribute can be appended before it
@@ -242,12 +243,12 @@ namespace BarModel.GraphicModel
 
       if( IsDefaultLabelTitle( label.FontFamily, label.FontSize ) )
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='middle' class='{2}' >{3}</text>",
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='middle' class='{2}' >{3}</text>",
           point.X + label.Width / 2, point.Y + label.TextTop + label.TextMetrics.Baseline, "LabelTitle", EscapeXml( label.Text ) ) );
       }
       else
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='middle' font-family='{2}' font-size='{3}' >{4}</text>",
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='middle' font-family='{2}' font-size='{3}' >{4}</text>",
           point.X + label.Width / 2, point.Y + label.TextTop + label.TextMetrics.Baseline, EscapeXml( label.FontFamily ), label.FontSize, EscapeXml( label.Text ) ) );
       }
 
@@ -280,12 +281,12 @@ namespace BarModel.GraphicModel
 
       if( IsDefaultLabelTitle( label.FontFamily, label.FontSize ) )
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='start' class='{2}' >{3}</text>",
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='start' class='{2}' >{3}</text>",
           point.X + label.TextLeft, point.Y + ( label.Height - label.TextMetrics.Height ) / 2.0 + label.TextMetrics.Baseline, "LabelTitle", EscapeXml( label.Text ) ) );
       }
       else
       {
-        m_writer.WriteLine( string.Format( "<text x='{0:0.##}' y='{1:0.##}' text-anchor='start' font-family='{2}' font-size='{3}' >{4}</text>",
+        m_writer.WriteLine( string.Format( CultureInfo.InvariantCulture, "<text x='{0:0.##}' y='{1:0.##}' text-anchor='start' font-family='{2}' font-size='{3}' >{4}</text>",
           point.X + label.TextLeft, point.Y + ( label.Height - label.TextMetrics.Height ) / 2.0 + label.TextMetrics.Baseline, EscapeXml( label.FontFamily ), label.FontSize, EscapeXml( label.Text ) ) );
       }
 

@@ -318,20 +318,15 @@ namespace BarModel.LinearEquation
       {
         double[] result = EquationSolver.Solve( mtx );
 
-        if( result == null )
+        // Here zero counts as invalid too, unlike the sparse path, which accepts values of 0 or
+        // more. No variable is set unless every value is valid.
+        if( result == null || result.Any( value => value <= 0 ) )
         {
           return false;
         }
 
         for( int i = 0; i < result.Length; i++ )
         {
-          // Here zero counts as invalid too, unlike the sparse path, which accepts values of 0 or
-          // more.
-          if( result[ i ] <= 0 )
-          {
-            return false;
-          }
-
           m_vars.GetVariable( i ).Value = result[ i ];
         }
 
@@ -391,8 +386,9 @@ namespace BarModel.LinearEquation
     }
 
     /// <summary>
-    /// Picks variables not already fixed by a single-variable equation. No two picks may come from
-    /// the same connected set, so that pinning does not over-constrain one group.
+    /// Picks variables not already fixed by a single-variable equation. A connected set takes no
+    /// more picks than it has variables beyond its equations, so that pinning does not
+    /// over-constrain one group.
     /// </summary>
     private List<int> SelectVariables( double[,] mtx, int diff, List< System.Collections.Generic.HashSet<int> > subgraphs )
     {
@@ -424,7 +420,10 @@ namespace BarModel.LinearEquation
 
         if( !found )
         {
-          if( !HasRelationWith( v, result, subgraphs ) )
+          // How many variables of v's connected set its equations leave free; one if v is in none.
+          var set = subgraphs.FirstOrDefault( s => s.Contains( v ) );
+          int free = set == null ? 1 : set.Count - Enumerable.Range( 0, m_equations.Count ).Count( i => set.Any( c => mtx[ i, c ] != 0 ) );
+          if( result.Count( r => HasRelationWith( v, r, subgraphs ) ) < free )
           {
             result.Add( v );
             if( result.Count == diff )
@@ -436,19 +435,6 @@ namespace BarModel.LinearEquation
       }
 
       return result;
-    }
-
-    private bool HasRelationWith( int varId, List<int> vars, List< System.Collections.Generic.HashSet<int> > subgraphs )
-    {
-      foreach( var v in vars )
-      {
-        if( HasRelationWith( varId, v, subgraphs ) )
-        {
-          return true;
-        }
-      }
-
-      return false;
     }
 
     private bool HasRelationWith( int var1, int var2, List< System.Collections.Generic.HashSet<int> > subgraphs )

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace BarModel.Bml.Ast
 {
     public class NumberNode : ExpressionNode
@@ -5,7 +7,7 @@ namespace BarModel.Bml.Ast
         public NumberNode(Token token)
             : base(token)
         {
-            Number = double.Parse(token.Text);
+            Number = double.Parse(token.Text, CultureInfo.InvariantCulture);
         }
 
         public double Number { get; private set; }

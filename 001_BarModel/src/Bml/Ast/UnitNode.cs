@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace BarModel.Bml.Ast
 {
     public class UnitNode : ExpressionNode
@@ -15,7 +17,7 @@ namespace BarModel.Bml.Ast
                 if (char.IsLetter(token.Text[i]))
                 {
                     Symbol = token.Text.Substring(i);
-                    Number = double.Parse(token.Text.Substring(0, i));
+                    Number = double.Parse(token.Text.Substring(0, i), CultureInfo.InvariantCulture);
                     break;
                 }
             }
