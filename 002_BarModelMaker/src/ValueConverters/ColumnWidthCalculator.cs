@@ -47,7 +47,7 @@ namespace BarModelMaker.ValueConverters
                 }
                 else
                 {
-                    return minimumColumnWidth;
+                    return (double)minimumColumnWidth;
                 }
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Collections.ObjectModel;
 using CoreMVVM.ViewModels;
@@ -193,7 +194,7 @@ namespace BarModelMaker.ViewModels
             // form.
             if (m_isSizedLabel)
             {
-                sb.AppendFormat(" size={0} alignment={1}", m_labelSize, m_labelAlignment);
+                sb.AppendFormat(CultureInfo.InvariantCulture, " size={0} alignment={1}", m_labelSize, m_labelAlignment);
                 // Indices are written 1-based, so bar 0, box 2 becomes box[1, 3].
                 sb.AppendFormat(" to box[{0}, {1}]", BarIndex + 1, m_firstBoxIndex + 1);
             }

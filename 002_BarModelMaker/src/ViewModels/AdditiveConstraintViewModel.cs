@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Collections.ObjectModel;
@@ -182,16 +183,15 @@ namespace BarModelMaker.ViewModels
                         if (ci.Value >= 0 && !isFirstLeft)
                             left.Append("+");
 
-                        // The value is formatted with the current culture, so decimals use its
-                        // separator.
-                        left.AppendFormat("{0}", ci.Value);
+                        // The value is written with a decimal point, as BML reads it.
+                        left.AppendFormat(CultureInfo.InvariantCulture, "{0}", ci.Value);
                         isFirstLeft = false;
                         break;
                     case "RIGHT":
                         if (ci.Value >= 0 && !isFirstRight)
                             right.Append("+");
                         
-                        right.AppendFormat("{0}", ci.Value);
+                        right.AppendFormat(CultureInfo.InvariantCulture, "{0}", ci.Value);
                         isFirstRight = false;
                         break;
                 }
@@ -245,6 +245,7 @@ namespace BarModelMaker.ViewModels
 
             m_boxes.Add(box);
             m_boxes.UpdateCollection();
+            FormatCode();
         }
 
         private void DeleteBox()
@@ -271,6 +272,7 @@ namespace BarModelMaker.ViewModels
 
             m_constants.Add(constant);
             m_constants.UpdateCollection();
+            FormatCode();
         }
 
         private void DeleteConstant()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -285,9 +286,8 @@ namespace BarModelMaker.ViewModels
             }
             else
             {
-                // Size is formatted with the current culture, so the decimal separator follows the
-                // user's locale.
-                this.Code = string.Format("cut box[{0}, {1}] {2} size={3}",this.BarIndex + 1, m_firstBoxIndex + 1, m_mode.ToLower(), this.m_size);
+                // Size is written with a decimal point, as BML reads it.
+                this.Code = string.Format(CultureInfo.InvariantCulture, "cut box[{0}, {1}] {2} size={3}",this.BarIndex + 1, m_firstBoxIndex + 1, m_mode.ToLower(), this.m_size);
             }
         }
 

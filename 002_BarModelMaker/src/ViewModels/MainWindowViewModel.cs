@@ -363,7 +363,8 @@ namespace BarModelMaker.ViewModels
         }
 
         /// <summary>
-        /// An untitled document goes through Save As for .bm. Only IOException is caught and shown.
+        /// An untitled document goes through Save As for .bm. An IOException or a refused write is
+        /// caught and shown.
         /// </summary>
         private void SaveFile()
         {
@@ -389,7 +390,7 @@ namespace BarModelMaker.ViewModels
                 // unchanged.
                 UpdateTitle();
             }
-            catch (IOException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 IMessageBoxService mbs = this.GetService<IMessageBoxService>();
                 mbs.Show(ex.Message, "BarModelMaker", MessageBoxButton.OK);
@@ -427,7 +428,7 @@ namespace BarModelMaker.ViewModels
                     }
                 }
             }
-            catch (IOException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 IMessageBoxService mbs = this.GetService<IMessageBoxService>();
                 mbs.Show(ex.Message, "BarModelMaker", MessageBoxButton.OK);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Input;
@@ -158,8 +159,8 @@ namespace BarModelMaker.ViewModels
                         item.LastBoxIndex >= 0 ? (item.LastBoxIndex + 1).ToString() : "?");
                 }
 
-                // The ratio is written with the current culture's number format.
-                right.Append(item.Ratio.ToString());
+                // The ratio is written with a decimal point, as BML reads it.
+                right.Append(item.Ratio.ToString(CultureInfo.InvariantCulture));
             }
 
             // Concatenating the builders with strings calls their ToString.
@@ -177,6 +178,7 @@ namespace BarModelMaker.ViewModels
             this.m_boxItems.Add(boxItem);
 
             this.m_boxItems.UpdateCollection();
+            this.FormatCode();
         }
 
         /// <summary>
