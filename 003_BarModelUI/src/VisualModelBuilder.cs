@@ -98,11 +98,11 @@ namespace BarModelUI
 			}
 			model.SideLabelPanel.Accept(this, pt);
 
-			// Invoking at Background priority lets queued layout and render work run before the
-			// animation starts.
+			// Posting at Background priority lets queued layout and render work run before the
+			// animation starts; it does not wait, so it may be called during layout too.
 			if (m_shiftAnimation != null)
 			{
-				m_canvas.Dispatcher.Invoke(new Action(() =>
+				m_canvas.Dispatcher.BeginInvoke(new Action(() =>
 				{
 					m_shiftAnimation.BeginAnimation();
 				}), System.Windows.Threading.DispatcherPriority.Background);
