@@ -57,8 +57,7 @@ namespace BarModel
 			}
 			// Constant box sizes have already moved to the right with flipped sign, so this
 			// constant adds to them.
-			Term t = new ConstantTerm (m_constant);
-			eq.AddTermToRight (t);
+			eq.AddTermToRight (new ConstantTerm (m_constant));
 			equations.AddEquation (eq);
 		}
 	}

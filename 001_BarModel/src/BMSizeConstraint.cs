@@ -17,14 +17,12 @@ namespace BarModel
 		{
 			switch (box.SizeType) {
 			case BMSizeType.Constant:
-				Term t1 = new ConstantTerm (-sign * box.Size);
-				equation.AddTermToRight (t1);
+				equation.AddTermToRight (new ConstantTerm (-sign * box.Size));
 				break;
 
 			case BMSizeType.Unknown:
 				BMUnknownBoxSize size = box.BoxSize as BMUnknownBoxSize;
-				Term t2 = new ProductTerm (size.Var, sign * size.Coefficient);
-				equation.AddTermToLeft (t2);
+				equation.AddTermToLeft (new ProductTerm (size.Var, sign * size.Coefficient));
 				break;
 			}
 		}

@@ -110,7 +110,7 @@ namespace BarModel
 			double minSize = this.MaxBoxSize * MIN_UNKNOWN_SIZE;
 			double maxSize = this.MaxBoxSize * MAX_UNKNOWN_SIZE;
 			// Non-temporary sizes start at 0; a caller or the solver must set them later.
-			newSize.Size = tempSize ? (double)m_random.Next((int)minSize, (int)maxSize) : 0;
+			newSize.Size = tempSize ? m_random.Next((int)minSize, (int)maxSize) : 0;
 			m_unknownSizes[symbol] = newSize;
 			// A first use such as 3x registers x and returns its scaled copy too.
 			return Math.Abs(ratio - 1) < 0.000001 ? newSize : newSize.Scale(ratio);
@@ -161,12 +161,12 @@ namespace BarModel
 				switch (b.SizeType)
 				{
 					case BMSizeType.Constant:
-						box = bar.AddBox((BMConstantBoxSize)b.BoxSize, b.FillColor, b.StrokeColor, b.StrokeStyle);
+						box = bar.AddBox(b.BoxSize, b.FillColor, b.StrokeColor, b.StrokeStyle);
 						this.ShiftedBox.TargetBoxes.Add(box);
 						break;
 
 					case BMSizeType.Unknown:
-						box = bar.AddBox((BMUnknownBoxSize)b.BoxSize, b.FillColor, b.StrokeColor, b.StrokeStyle);
+						box = bar.AddBox(b.BoxSize, b.FillColor, b.StrokeColor, b.StrokeStyle);
 						this.ShiftedBox.TargetBoxes.Add(box);
 						break;
 				}
@@ -285,8 +285,7 @@ namespace BarModel
 				return variable;
 			}
 
-			Variable newVariable = CreateVariable();
-			return newVariable;
+			return CreateVariable();
 		}
 
 		private Variable CreateVariable()
@@ -556,14 +555,10 @@ namespace BarModel
 			//  +------+------+
 			//  |      |      |
 			//  +------+------+
-			BMColor? fill = null;
-			BMColor? stroke = null;
-			BMStrokeStyle strokeStyle = BMStrokeStyle.Solid;
-			fill = this.FillColor;
-			stroke = this.StrokeColor;
-			strokeStyle = this.StrokeStyle;
-			BMSide f = from;
-			switch (f)
+			BMColor? fill = this.FillColor;
+			BMColor? stroke = this.StrokeColor;
+			BMStrokeStyle strokeStyle = this.StrokeStyle;
+			switch (from)
 			{
 				case BMSide.Left:
 					//should not use named argument.
@@ -583,32 +578,32 @@ namespace BarModel
 					switch (size.SizeType)
 					{
 						case BMSizeType.Constant:
-							BMConstantBoxSize size2 = new BMConstantBoxSize(this.BoxSize.Size - size.Size);
+							BMConstantBoxSize rest = new BMConstantBoxSize(this.BoxSize.Size - size.Size);
 
 							// For example, cutting 12 from 10 leaves -2, so the cut is rejected.
-							if (size2.Size < 0)
+							if (rest.Size < 0)
 							{
 								throw new InvalidSizeException(size, "The size to be cut is too big");
 							}
 
 							this.Add(size, fill, stroke, strokeStyle);
-							this.Add(size2, fill, stroke, strokeStyle);
+							this.Add(rest, fill, stroke, strokeStyle);
 							break;
 
 						case BMSizeType.Unknown:
-							BMUnknownBoxSize size3 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size3.Size = this.BoxSize.Size - size.Size;
+							BMUnknownBoxSize unknownRest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							unknownRest.Size = this.BoxSize.Size - size.Size;
 							this.Add(size, fill, stroke, strokeStyle);
-							var box_ = this.Add(size3, fill, stroke, strokeStyle);
+							var unknownRestBox = this.Add(unknownRest, fill, stroke, strokeStyle);
 							// When the guessed unknown is bigger than the box, it is re-drawn
 							// between 25% and 75% of the box, and the remainder is recomputed.
 							// Example: box 40 gives 10 to 29.
-							if (size3.Size < 0)
+							if (unknownRest.Size < 0)
 							{
 								double min = this.BoxSize.Size * 0.25;
 								double max = this.BoxSize.Size * 0.75;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)size, min, max);
-								box_.Size = this.BoxSize.Size - size.Size;
+								unknownRestBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 					}
@@ -618,19 +613,19 @@ namespace BarModel
 					switch (size.SizeType)
 					{
 						case BMSizeType.Constant:
-							BMUnknownBoxSize size6 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size6.Size = this.BoxSize.Size - size.Size;
+							BMUnknownBoxSize rest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							rest.Size = this.BoxSize.Size - size.Size;
 							this.Add(size, fill, stroke, strokeStyle);
-							var box_6 = this.Add(size6, fill, stroke, strokeStyle);
+							var restBox = this.Add(rest, fill, stroke, strokeStyle);
 							// When the constant is bigger than the unknown parent, the parent is
 							// re-drawn between 1.5 and 2.5 times the constant, so the remainder
 							// turns positive.
-							if (size6.Size < 0)
+							if (rest.Size < 0)
 							{
 								double min = size.Size * 1.5;
 								double max = size.Size * 2.5;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)this.BoxSize, min, max);
-								box_6.Size = this.BoxSize.Size - size.Size;
+								restBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 
@@ -638,16 +633,16 @@ namespace BarModel
 							//    size   size : inputted box size
 							//  ?   ?  + ?  + ?  =  ?
 							// 0.5  0   0.2  0.3
-							BMUnknownBoxSize size9 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size9.Size = this.BoxSize.Size - size.Size;
+							BMUnknownBoxSize unknownRest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							unknownRest.Size = this.BoxSize.Size - size.Size;
 							this.Add(size, fill, stroke, strokeStyle);
-							var box_9 = this.Add(size9, fill, stroke, strokeStyle);
-							if (size9.Size < 0)
+							var unknownRestBox = this.Add(unknownRest, fill, stroke, strokeStyle);
+							if (unknownRest.Size < 0)
 							{
 								double min = size.Size * 1.5;
 								double max = size.Size * 2.5;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)this.BoxSize, min, max);
-								box_9.Size = this.BoxSize.Size - size.Size;
+								unknownRestBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 					}
@@ -665,27 +660,27 @@ namespace BarModel
 						case BMSizeType.Constant:
 							// Mirrors the left cut, except the remainder comes first so the cut
 							// part sits on the right.
-							BMConstantBoxSize size2 = new BMConstantBoxSize(this.BoxSize.Size - size.Size);
+							BMConstantBoxSize rest = new BMConstantBoxSize(this.BoxSize.Size - size.Size);
 
-							if (size2.Size < 0)
+							if (rest.Size < 0)
 							{
 								throw new InvalidSizeException(size, "The size to be cut is too big");
 							}
-							this.Add(size2, fill, stroke, strokeStyle);
+							this.Add(rest, fill, stroke, strokeStyle);
 							this.Add(size, fill, stroke, strokeStyle);
 							break;
 
 						case BMSizeType.Unknown:
-							BMUnknownBoxSize size3 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size3.Size = this.BoxSize.Size - size.Size;
-							var box_ = this.Add(size3, fill, stroke, strokeStyle);
+							BMUnknownBoxSize unknownRest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							unknownRest.Size = this.BoxSize.Size - size.Size;
+							var unknownRestBox = this.Add(unknownRest, fill, stroke, strokeStyle);
 							this.Add(size, fill, stroke, strokeStyle);
-							if (size3.Size < 0)
+							if (unknownRest.Size < 0)
 							{
 								double min = this.BoxSize.Size * 0.25;
 								double max = this.BoxSize.Size * 0.75;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)size, min, max);
-								box_.Size = this.BoxSize.Size - size.Size;
+								unknownRestBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 					}
@@ -695,16 +690,16 @@ namespace BarModel
 					switch (size.SizeType)
 					{
 						case BMSizeType.Constant:
-							BMUnknownBoxSize size6 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size6.Size = this.BoxSize.Size - size.Size;
-							var box_6 = this.Add(size6, fill, stroke, strokeStyle);
+							BMUnknownBoxSize rest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							rest.Size = this.BoxSize.Size - size.Size;
+							var restBox = this.Add(rest, fill, stroke, strokeStyle);
 							this.Add(size, fill, stroke, strokeStyle);
-							if (size6.Size < 0)
+							if (rest.Size < 0)
 							{
 								double min = size.Size * 1.5;
 								double max = size.Size * 2.5;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)this.BoxSize, min, max);
-								box_6.Size = this.BoxSize.Size - size.Size;
+								restBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 
@@ -712,16 +707,16 @@ namespace BarModel
 							//    size   size : inputted box size
 							//  ? + ?  +  ?  ? =  ?
 							//  0   0.2 0.3 0.5
-							BMUnknownBoxSize size9 = this.Bar.Model.GetUnknownSize(null, 1, false);
-							size9.Size = this.BoxSize.Size - size.Size;
-							var box_9 = this.Add(size9, fill, stroke, strokeStyle);
+							BMUnknownBoxSize unknownRest = this.Bar.Model.GetUnknownSize(null, 1, false);
+							unknownRest.Size = this.BoxSize.Size - size.Size;
+							var unknownRestBox = this.Add(unknownRest, fill, stroke, strokeStyle);
 							this.Add(size, fill, stroke, strokeStyle);
-							if (size9.Size < 0)
+							if (unknownRest.Size < 0)
 							{
 								double min = size.Size * 1.5;
 								double max = size.Size * 2.5;
 								this.Bar.Model.AdjustUnknownSize((BMUnknownBoxSize)this.BoxSize, min, max);
-								box_9.Size = this.BoxSize.Size - size.Size;
+								unknownRestBox.Size = this.BoxSize.Size - size.Size;
 							}
 							break;
 
@@ -750,25 +745,21 @@ namespace BarModel
 				return;
 			}
 
-			BMColor? fill = null;
-			BMColor? stroke = null;
-			BMStrokeStyle strokeStyle = BMStrokeStyle.Solid;
-			fill = this.FillColor;
-			stroke = this.StrokeColor;
-			strokeStyle = this.StrokeStyle;
+			BMColor? fill = this.FillColor;
+			BMColor? stroke = this.StrokeColor;
+			BMStrokeStyle strokeStyle = this.StrokeStyle;
 
 			double total = ratios.Sum();
 			switch (this.SizeType)
 			{
 				case BMSizeType.Constant:
 					//
-					// Evenly cut the box.
+					// Cut the box in proportion to the ratios.
 					//
 					foreach (var ratio in ratios)
 					{
-						var size = ratio;
-						var size2 = new BMConstantBoxSize(this.BoxSize.Size * size / total);
-						this.Add(size2, fill, stroke, strokeStyle);
+						var part = new BMConstantBoxSize(this.BoxSize.Size * ratio / total);
+						this.Add(part, fill, stroke, strokeStyle);
 					}
 					break;
 
@@ -779,9 +770,8 @@ namespace BarModel
 					unknownSize.Size = this.BoxSize.Size;
 					foreach (var ratio in ratios)
 					{
-						var size = ratio;
-						var size2 = unknownSize.Scale(size/total);
-						this.Add(size2, fill, stroke, strokeStyle);
+						var part = unknownSize.Scale(ratio/total);
+						this.Add(part, fill, stroke, strokeStyle);
 					}
 					break;
 			}
@@ -849,14 +839,12 @@ namespace BarModel
 					switch (box.SizeType)
 					{
 						case BMSizeType.Constant:
-							Term term = new ConstantTerm(-box.BoxSize.Size);
-							equation.AddTermToRight(term);
+							equation.AddTermToRight(new ConstantTerm(-box.BoxSize.Size));
 							break;
 
 						case BMSizeType.Unknown:
 							var unknownBoxSize = box.BoxSize as BMUnknownBoxSize;
-							Term term2 = new ProductTerm(unknownBoxSize.Var, unknownBoxSize.Coefficient);
-							equation.AddTermToLeft(term2);
+							equation.AddTermToLeft(new ProductTerm(unknownBoxSize.Var, unknownBoxSize.Coefficient));
 							break;
 					}
 				}
@@ -864,14 +852,12 @@ namespace BarModel
 				switch (this.SizeType)
 				{
 					case BMSizeType.Constant:
-						Term term3 = new ConstantTerm(this.BoxSize.Size);
-						equation.AddTermToRight(term3);
+						equation.AddTermToRight(new ConstantTerm(this.BoxSize.Size));
 						break;
 
 					case BMSizeType.Unknown:
-						var unknownBoxSize3 = this.BoxSize as BMUnknownBoxSize;
-						Term term4 = new ProductTerm(unknownBoxSize3.Var, -unknownBoxSize3.Coefficient);
-						equation.AddTermToLeft(term4);
+						var ownUnknownSize = this.BoxSize as BMUnknownBoxSize;
+						equation.AddTermToLeft(new ProductTerm(ownUnknownSize.Var, -ownUnknownSize.Coefficient));
 						break;
 				}
 
@@ -880,9 +866,9 @@ namespace BarModel
 					group.AddEquation(equation);
 				}
 
-				foreach (BMBox bar in m_childBoxes)
+				foreach (BMBox box in m_childBoxes)
 				{
-					bar.GenerateEquation(group);
+					box.GenerateEquation(group);
 				}
 			}
 		}
