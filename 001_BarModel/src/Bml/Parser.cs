@@ -243,11 +243,10 @@ namespace BarModel.Bml
             // As in AddBar, the "add" token anchors the node; the two Consume calls take "add" and
             // "box".
             Token token = m_lexer.NextToken();
-            Token addBoxToken = token;
             Token sizeToken = null;
             Token barToken = null;
             m_lexer.Consume();  // consume "add" and "box"
-            AddBoxNode addBoxNode = new AddBoxNode(addBoxToken);
+            AddBoxNode addBoxNode = new AddBoxNode(token);
 
             // parse add-box arguments
             //
@@ -568,20 +567,17 @@ namespace BarModel.Bml
             switch (token.Type)
             {
                 case TokenType.Box:
-                    ExpressionNode box = GetBoxIndexNode(token);
-                    return CutBox(cut, box);
+                    return CutBox(cut, GetBoxIndexNode(token));
                 case TokenType.Symbol:
                     string name = token.Text.ToLower();
                     // As elsewhere, box aliases take priority over bar aliases with the same name.
                     if (m_boxAliases.ContainsKey(name))
                     {
-                        ExpressionNode box2 = GetBoxRefNode(token, name);
-                        return CutBox(cut, box2);
+                        return CutBox(cut, GetBoxRefNode(token, name));
                     }
                     else if (m_barAliases.ContainsKey(name))
                     {
-                        ExpressionNode box2 = GetBarRefNode(token, name);
-                        return CutBox(cut, box2);
+                        return CutBox(cut, GetBarRefNode(token, name));
                     }
                     else
                     {
@@ -803,13 +799,11 @@ namespace BarModel.Bml
                     string name = token.Text.ToLower();
                     if (m_boxAliases.ContainsKey(name))
                     {
-                        ExpressionNode boxRef = GetBoxRefNode(token, name);
-                        node = boxRef;
+                        node = GetBoxRefNode(token, name);
                     }
                     else if (m_barAliases.ContainsKey(name))
                     {
-                        ExpressionNode boxRef = GetBarRefNode(token, name);
-                        node = boxRef;
+                        node = GetBarRefNode(token, name);
                     }
                     else
                     {
@@ -840,8 +834,7 @@ namespace BarModel.Bml
                     string name = token.Text.ToLower();
                     if (m_barAliases.ContainsKey(name))
                     {
-                        ExpressionNode barRef = GetBarRefNode(token, name);
-                        node = barRef;
+                        node = GetBarRefNode(token, name);
                     }
                     else
                     {
@@ -1015,8 +1008,7 @@ namespace BarModel.Bml
                         {
                             m_lexer.Consume();
 
-                            ExpressionNode boxNode = GetBoxIndexNode(token);
-                            constraint.AddBox(boxNode);
+                            constraint.AddBox(GetBoxIndexNode(token));
 
                             boxOrNumber = false;
                             colonExpected = false;
@@ -1073,13 +1065,11 @@ namespace BarModel.Bml
                             string name = token.Text.ToLower();
                             if (m_boxAliases.ContainsKey(name))
                             {
-                                ExpressionNode boxRef = GetBoxRefNode(token, name);
-                                constraint.AddBox(boxRef);
+                                constraint.AddBox(GetBoxRefNode(token, name));
                             }
                             else if (m_barAliases.ContainsKey(name))
                             {
-                                ExpressionNode boxRef = GetBarRefNode(token, name);
-                                constraint.AddBox(boxRef);
+                                constraint.AddBox(GetBarRefNode(token, name));
                             }
                             else
                             {
@@ -1253,15 +1243,13 @@ namespace BarModel.Bml
                         m_lexer.Consume();
                         Token unitToken = m_lexer.NextToken();
                         m_lexer.Consume();
-                        UnitNode unitNode = new UnitNode(unitToken);
-                        return unitNode;
+                        return new UnitNode(unitToken);
                     case TokenType.String: // string
                         m_lexer.Consume();
                         m_lexer.Consume();
                         Token defToken = m_lexer.NextToken();
                         m_lexer.Consume();
-                        StringNode stringNode = new StringNode(defToken);
-                        return stringNode;
+                        return new StringNode(defToken);
                     case TokenType.Symbol: // symbol
                         m_lexer.Consume();
                         m_lexer.Consume();
@@ -1278,15 +1266,13 @@ namespace BarModel.Bml
                         {
                             return GetBarRefNode(symbolToken, name); // bar's alias
                         }
-                        SymbolNode symbolNode = new SymbolNode(symbolToken);
-                        return symbolNode;
+                        return new SymbolNode(symbolToken);
                     case TokenType.Box:
                         m_lexer.Consume();
                         m_lexer.Consume();
                         Token boxToken = m_lexer.NextToken();
                         m_lexer.Consume();
-                        ExpressionNode boxIndexNode = GetBoxIndexNode(boxToken);
-                        return boxIndexNode;
+                        return GetBoxIndexNode(boxToken);
                 }
             }
 
@@ -1389,8 +1375,7 @@ namespace BarModel.Bml
                     Token valueToken = m_lexer.NextToken();
                     m_lexer.Consume();
 
-                    double value = double.Parse(valueToken.Text, CultureInfo.InvariantCulture);
-                    return value;
+                    return double.Parse(valueToken.Text, CultureInfo.InvariantCulture);
                 }
             }
 
@@ -1508,33 +1493,27 @@ namespace BarModel.Bml
                 case TokenType.Box: // box reference
                     {
                         m_lexer.Consume(); // skip box
-                        ExpressionNode boxIndexNode = GetBoxIndexNode(token);
-                        return boxIndexNode;
+                        return GetBoxIndexNode(token);
                     }
                 case TokenType.Float:
                 case TokenType.Integer: // number
-                    Token tokenL = token;
                     m_lexer.Consume();
-                    return new NumberNode(tokenL);
+                    return new NumberNode(token);
                 case TokenType.Unit: // unit
-                    Token unitToken = token;
                     m_lexer.Consume();
-                    UnitNode unitNode = new UnitNode(unitToken);
-                    return unitNode;
+                    return new UnitNode(token);
                 case TokenType.Symbol: // symbol
-                    Token symbolTokenL = token;
                     m_lexer.Consume();
-                    string name = symbolTokenL.Text.ToLower();
+                    string name = token.Text.ToLower();
                     if (m_boxAliases.ContainsKey(name))
                     {
-                        return GetBoxRefNode(symbolTokenL, name); // box's alias
+                        return GetBoxRefNode(token, name); // box's alias
                     }
                     if (m_barAliases.ContainsKey(name))
                     {
-                        return GetBarRefNode(symbolTokenL, name); // bar's alias
+                        return GetBarRefNode(token, name); // bar's alias
                     }
-                    SymbolNode symbolNode = new SymbolNode(symbolTokenL);
-                    return symbolNode;
+                    return new SymbolNode(token);
             }
 
             throw new UnexpectedTokenException(token);
