@@ -480,13 +480,11 @@ namespace BarModel
 
             public override object VisitBarRefNode(BarRefNode node, object data)
             {
-                BMBar val;
-
-                val = m_builder.GetBar(node.AddBarNode);
-                if (val == null)
+                BMBar bar = m_builder.GetBar(node.AddBarNode);
+                if (bar == null)
                     throw new Bml.UndefinedBarAliasException(node.Token);
 
-                m_bars.Add(val);
+                m_bars.Add(bar);
                 return null;
             }
         }
@@ -510,8 +508,6 @@ namespace BarModel
 
             public override object VisitBoxNode(BoxNode node, object data)
             {
-                BMBox val = null;
-
                 // Only the upper bound is checked; a bar index of 0 or less fails in the indexer
                 // instead of giving InvalidBoxSpecifierException.
                 if (node.BarIndex - 1 >= m_builder.Model.Bars.Count)
@@ -533,8 +529,7 @@ namespace BarModel
                     {
                         if (i - 1 < boxes.Count)
                         {
-                            val = boxes[i - 1];
-                            m_boxes.Add(val);
+                            m_boxes.Add(boxes[i - 1]);
                         }
                         else
                         {
@@ -547,13 +542,11 @@ namespace BarModel
 
             public override object VisitBoxRefNode(BoxRefNode node, object data)
             {
-                BMBox val;
-
-                val = m_builder.GetBox(node.AddBoxNode);
-                if (val == null)
+                BMBox box = m_builder.GetBox(node.AddBoxNode);
+                if (box == null)
                     throw new Bml.UndefinedBoxAliasException(node.Token);
 
-                m_boxes.Add(val);
+                m_boxes.Add(box);
                 return null;
             }
 
@@ -576,24 +569,22 @@ namespace BarModel
         
             public override object VisitBarRefNode(BarRefNode node, object data)
             {
-                BMBar val;
-
-                val = m_builder.GetBar(node.AddBarNode);
-                if (val == null)
+                BMBar bar = m_builder.GetBar(node.AddBarNode);
+                if (bar == null)
                     throw new Bml.UndefinedBarAliasException(node.Token);
 
-                m_boxes.Add(val.RootBox);
+                m_boxes.Add(bar.RootBox);
                 return null;
             }
 
            
             public override object VisitBarRefIndexNode(BarRefIndexNode node, object data)
             {
-                BMBar val = m_builder.GetBar(node.AddBarNode);
-                if (val == null)
+                BMBar bar = m_builder.GetBar(node.AddBarNode);
+                if (bar == null)
                     throw new Bml.UndefinedBarAliasException(node.Token);
 
-                List<BMBox> boxes = val.AtomicBoxes;
+                List<BMBox> boxes = bar.AtomicBoxes;
 
                 for (int i = node.FirstBoxIndex; i <= node.LastBoxIndex; i++)
                 {
@@ -625,8 +616,7 @@ namespace BarModel
             public override object VisitNumberNode(NumberNode node, object data)
             {
                 // BML numbers use a decimal point whatever the machine's culture.
-                BMConstantBoxSize boxSize = new BMConstantBoxSize(double.Parse(node.Token.Text, CultureInfo.InvariantCulture));
-                return boxSize;
+                return new BMConstantBoxSize(double.Parse(node.Token.Text, CultureInfo.InvariantCulture));
             }
 
             public override object VisitBoxNode(BoxNode node, object data)
@@ -687,22 +677,19 @@ namespace BarModel
                 string key = node.Token.Text.Replace("\"","");
                 // The same key always gets the same named unknown from the model, so two boxes
                 // sized "x" share one unknown.
-                BMUnknownBoxSize boxSize = m_builder.Model.GetUnknownSize(key, 1.0, true);
-                return boxSize;
+                return m_builder.Model.GetUnknownSize(key, 1.0, true);
             }
 
             public override object VisitSymbolNode(SymbolNode node, object data)
             {
-                BMUnknownBoxSize boxSize = m_builder.Model.GetUnknownSize(node.Token.Text, 1.0, true);
-                return boxSize;
+                return m_builder.Model.GetUnknownSize(node.Token.Text, 1.0, true);
             }
 
             public override object VisitUnitNode(UnitNode node, object data)
             {
                 // A unit such as 3x gets the unknown for its symbol with coefficient 3, compared
                 // with 1.0 for a bare symbol or string.
-                BMUnknownBoxSize boxSize = m_builder.Model.GetUnknownSize(node.Symbol, node.Number, true);
-                return boxSize;
+                return m_builder.Model.GetUnknownSize(node.Symbol, node.Number, true);
             }
 
             // state
@@ -724,8 +711,7 @@ namespace BarModel
         public BMBoxSize ResolveBoxSize(BaseNode sizeNode)
         {
             SizeResolver resolver = new SizeResolver();
-            BMBoxSize sz = resolver.Resolve(this, sizeNode);
-            return sz;
+            return resolver.Resolve(this, sizeNode);
         }
         #endregion
         #region Constraint Builders
