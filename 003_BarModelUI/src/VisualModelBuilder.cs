@@ -20,7 +20,7 @@ namespace BarModelUI
 		class ShiftAnimation
 		{
 			public BarView SourceBar;
-			public BarView OriginalTagetBar;
+			public BarView OriginalTargetBar;
 			public BarView NewTargetBar;
 			public BoxGroupView BoxGroup;
 			public Point SourcePoint;
@@ -44,7 +44,7 @@ namespace BarModelUI
 				m_yAnimation = new DoubleAnimation(SourcePoint.Y, TargetPoint.Y, duration);
 				m_yAnimation.Completed += (object o, EventArgs s) =>
 				{
-					OriginalTagetBar.Visibility = Visibility.Hidden;
+					OriginalTargetBar.Visibility = Visibility.Hidden;
 					NewTargetBar.Visibility = Visibility.Visible;
 					BoxGroup.Visibility = Visibility.Hidden;
 				};
@@ -173,7 +173,7 @@ namespace BarModelUI
 			m_canvas.Children.Add(bvClone);
 			Canvas.SetLeft(bvClone, pt.X);
 			Canvas.SetTop(bvClone, pt.Y);
-			m_shiftAnimation.OriginalTagetBar = bvClone;
+			m_shiftAnimation.OriginalTargetBar = bvClone;
 
 			var boxes = FindBoxes(bar, m_model.ShiftedBox.TargetBoxes);
 			BoxGroupView bg = new BoxGroupView(boxes);

@@ -116,7 +116,7 @@ namespace BarModel.GraphicModel
             // Height is the box row, plus upper labels and a margin if there are any, plus lower
             // labels and a margin if there are any.
             if (totalAboveLabelHeight > 0.0) {
-                y = totalAboveLabelHeight + p.BoxLabelMargin;;
+                y = totalAboveLabelHeight + p.BoxLabelMargin;
                 Height += y;
                 m_title.Y = y;
                 BoxTop = y;

@@ -71,11 +71,11 @@ namespace BarModelUI.ViewModels
       // so it never reads past the end.
       int statement = -1;
       for(int i = 0; statement < m_executionEngine.CurrentLine && i < m_executionEngine.Lines.Length; ++i) {
-        string strip_newline = m_executionEngine.Lines[i].Trim();
-        if(strip_newline.Length > 0) {
+        string line = m_executionEngine.Lines[i].Trim();
+        if(line.Length > 0) {
           ++statement;
         }
-        bml.AppendLine(strip_newline);
+        bml.AppendLine(line);
       }
 
       m_bmlEditor.Text = bml.ToString();
