@@ -7,20 +7,20 @@ namespace BarModelMaker.ValueConverters
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double num1 = (double)value;
+            double number = (double)value;
             // The parameter must be a numeric string. ConvertBack subtracts it, so 10 with "5"
             // gives 15 and goes back to 10.
-            double num2 = Double.Parse((string)parameter);
+            double addend = Double.Parse((string)parameter);
 
-            return num1 + num2;
+            return number + addend;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            double num1 = (double)value;
-            double num2 = Double.Parse((string)parameter);
+            double number = (double)value;
+            double addend = Double.Parse((string)parameter);
 
-            return num1 - num2;
+            return number - addend;
         }
     }
 }
