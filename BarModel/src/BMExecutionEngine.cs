@@ -186,11 +186,10 @@ namespace BarModel
             
             if (CanStep())
             {
-                Action step = null;
                 // The first step runs after half the interval; later steps wait a full interval.
                 TimeSpan duration = TimeSpan.FromSeconds(interval / 2);
                 int animation = ++m_animation;
-                step = () => PlayOneStep(interval, animation);
+                Action step = () => PlayOneStep(interval, animation);
                 Post(duration, step);
             }
         }
@@ -223,10 +222,8 @@ namespace BarModel
                 if (Model.ShiftedBox != null)
                     d += interval;
 
-                Action step = null;
-
                 TimeSpan duration = TimeSpan.FromSeconds(d);
-                step = () => PlayOneStep(interval, animation);
+                Action step = () => PlayOneStep(interval, animation);
                 Post(duration, step);
             }
             else
@@ -244,13 +241,13 @@ namespace BarModel
         {
             Timer timer = null;
             SynchronizationContext context = SynchronizationContext.Current;
-            // The -1 ms period makes the timer fire once; the local keeps it from being collected
+            // An infinite period makes the timer fire once; the local keeps it from being collected
             // before it runs.
             timer = new Timer(_ =>
             {
                 timer.Dispose();
                 context.Post(__ => action(), null);
-            }, null, delay, TimeSpan.FromMilliseconds(-1));
+            }, null, delay, Timeout.InfiniteTimeSpan);
         }
     }
 }

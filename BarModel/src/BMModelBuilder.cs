@@ -808,8 +808,8 @@ namespace BarModel
                     case BinaryExpressionNode.Operator.Minus:
                         // A minus flips the sign of the right operand only. On the right side, A -
                         // B gives A with -1 and B with +1.
-                        int val = -(int)data;
-                        node.Right.Accept(this, val);
+                        int sign = -(int)data;
+                        node.Right.Accept(this, sign);
                         break;
 
                     default:
