@@ -31,7 +31,7 @@ namespace BarModel.Bml
         /// <summary>
         /// Static and shared by every Parser instance.
         /// </summary>
-        private static BarOrBoxDetector m_barBoxDetecter = new BarOrBoxDetector();
+        private static BarOrBoxDetector m_barBoxDetector = new BarOrBoxDetector();
 
         public Parser(Lexer lexer)
         {
@@ -465,7 +465,7 @@ namespace BarModel.Bml
                                     // A bar alias with an index (e.g. "alias[2]") resolves to
                                     // boxes rather than the whole bar, so it is moved to the box
                                     // target.
-                                    if (!m_barBoxDetecter.IsBar(barNode))
+                                    if (!m_barBoxDetector.IsBar(barNode))
                                     {
                                         boxNode = barNode;
                                         barNode = null;

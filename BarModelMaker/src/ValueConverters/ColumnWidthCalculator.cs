@@ -19,15 +19,15 @@ namespace BarModelMaker.ValueConverters
             int minimumColumnWidth = 0;
             // An integer parameter is a minimum width. Any other non-null parameter is read as a
             // multiplier with its last character dropped.
-            bool isMultipler = parameter != null && !Int32.TryParse(parameter.ToString(), out minimumColumnWidth);
+            bool isMultiplier = parameter != null && !Int32.TryParse(parameter.ToString(), out minimumColumnWidth);
 
-            if (isMultipler)
+            if (isMultiplier)
             {
                 string str = parameter.ToString();
                 // A parameter of "0.5x" with a view 400 wide returns 200.
-                double multipler = Double.Parse(str.Substring(0, str.Length - 1));
+                double multiplier = Double.Parse(str.Substring(0, str.Length - 1));
 
-                return view.ActualWidth * multipler;
+                return view.ActualWidth * multiplier;
             }
             else
             {
