@@ -184,22 +184,22 @@ namespace BarModel.GraphicModel
             BMGLayoutParameters p,
             Func<string, string, double, TextMetrics> f)
         {
-            List<BMGBoxLabel> bgls;
+            List<BMGBoxLabel> targetLabels;
             // Labels with any position other than Above or Below are skipped here.
             foreach (var l in Bar.Labels) {
                 switch (l.Position) {
                 case BMLabelPosition.Above:
-                    bgls = m_upperLabels;
+                    targetLabels = m_upperLabels;
                     break;
                 case BMLabelPosition.Below:
-                    bgls = m_lowerLabels;
+                    targetLabels = m_lowerLabels;
                     break;
                 default:
                     continue;
                 }
                 var bl = ConstructLabel (l, ratio, p, f);
                 if (bl != null) {
-                    bgls.Add (bl);
+                    targetLabels.Add (bl);
                 }
             }
         }

@@ -35,9 +35,9 @@ namespace BarModel.GraphicModel
             double titleWidth = 0.0;
             // Only the bar that receives the shifted box gets an overlay panel for its original
             // version.
-            var btf = Model.ShiftedBox != null ? Model.ShiftedBox.NewTargetBar : null;
+            var newTargetBar = Model.ShiftedBox != null ? Model.ShiftedBox.NewTargetBar : null;
             foreach (var bar in Model.Bars) {
-                var barPanel = new BMGBarPanel (bar, btf == bar ? Model.ShiftedBox.OriginalTargetBar : null);
+                var barPanel = new BMGBarPanel (bar, newTargetBar == bar ? Model.ShiftedBox.OriginalTargetBar : null);
                 titleWidth = Math.Max (titleWidth, barPanel.GetTitleWidth (p, f));
                 m_barPanels.Add (barPanel);
             }
